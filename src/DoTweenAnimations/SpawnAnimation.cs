@@ -1,0 +1,37 @@
+using DG.Tweening;
+using UnityEngine;
+
+namespace Assets.Scripts.DoTweenAnimations
+{
+    public class SpawnAnimation : AnimationBase
+    {
+        private RectTransform rectTransform;
+
+        private Vector3 cachedScale;
+
+        public AnimationCurve reverseAnimationCurve;
+
+        private void Awake()
+        {
+            rectTransform = GetComponent<RectTransform>();
+
+            cachedScale = rectTransform.localScale;
+        }
+
+        public override void Animate()
+        {
+            DOTween.To(
+                () => rectTransform.localScale,
+                x => rectTransform.localScale = x,
+                Vector3.one, duration).SetEase(animationCurve);
+        }
+
+        public override void AnimateBackwards()
+        {
+            DOTween.To(
+                () => rectTransform.localScale,
+                x => rectTransform.localScale = x,
+                cachedScale, duration).SetEase(reverseAnimationCurve);
+        }
+    }
+}
