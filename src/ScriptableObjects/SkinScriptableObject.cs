@@ -59,4 +59,14 @@ namespace Assets.Scripts.ScriptableObjects {
 
         public string description;
     }
+
+    public enum Challenges {
+        None,
+        ScoreInOneGame,
+        Level,
+        Wires,
+        GameStartCount,
+        ConsecutivePlayDays,
+        ResetCount
+    }
 }
