@@ -225,7 +225,16 @@ namespace DG.Tweening
         {
             foreach (var t in active.ToList())
             {
-                if (t.parent == null) t.Tick(Time.deltaTime);
+                if (t.parent != null) continue;
+                try
+                {
+                    t.Tick(Time.deltaTime);
+                }
+                catch (Exception e)
+                {
+                    Engine.Report(e);
+                    t.Kill();
+                }
             }
         }
 

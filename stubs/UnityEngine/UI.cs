@@ -121,10 +121,24 @@ namespace UnityEngine.UI
         public float value { get => valueField; set => valueField = Mathf.Clamp(value, minValue, maxValue); }
     }
 
+    /// <summary>Places its active children in rows of cells, constraintCount to a row.</summary>
     [RequireComponent(typeof(RectTransform))]
     public class GridLayoutGroup : UIBehaviour
     {
         public Vector2 cellSize { get; set; } = new Vector2(100, 100);
+        public int constraintCount { get; set; } = 3;
+
+        private void Update()
+        {
+            int i = 0;
+            foreach (Transform child in transform)
+            {
+                if (!child.gameObject.activeSelf) continue;
+                int column = i % constraintCount, row = i / constraintCount;
+                child.localPosition = new Vector3((column - (constraintCount - 1) / 2f) * cellSize.x, -row * cellSize.y, 0);
+                i++;
+            }
+        }
     }
 
     public class Outline : UIBehaviour
