@@ -19,7 +19,7 @@ namespace Tests
         public readonly string DataPath;
         public readonly List<string> Lines = new List<string>();
 
-        public Session(string dataPath = null, int seed = 1)
+        public Session(string dataPath = null, int seed = 1, Action before = null)
         {
             DataPath = dataPath ?? Path.Combine(Path.GetTempPath(), "wire-tests-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(DataPath);
@@ -28,11 +28,12 @@ namespace Tests
             RestoreStatics();
             Engine.Output = Lines.Add;
             UnityEngine.Random.InitState(seed);
+            before?.Invoke();
             Commands.Boot();
         }
 
         /// <summary>The next run of the game on the same data folder.</summary>
-        public Session Relaunch(int seed = 1) => new Session(DataPath, seed);
+        public Session Relaunch(int seed = 1, Action before = null) => new Session(DataPath, seed, before);
 
         static void RestoreStatics()
         {

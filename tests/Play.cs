@@ -1,0 +1,52 @@
+using System.Linq;
+using Assets.Scripts;
+using Assets.Scripts.Managers;
+using Assets.Scripts.Tools;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>What a player reads off the screen to time a tap, taken from the example's scene.</summary>
+    static class Play
+    {
+        public static GameObject Find(string name) => Engine.SceneObjects().FirstOrDefault(g => g.name == name && g.activeInHierarchy);
+
+        public static Vector3 Where(string name) => Find(name).transform.position;
+
+        /// <summary>Degrees between the next platform's opening and the player, seen from that platform.</summary>
+        public static float OpeningAngle()
+        {
+            var sub = Find("SubPlatform").transform;
+            var center = sub.parent.position;
+            return Vector3.Angle(sub.position - center, Where("Player") - center);
+        }
+
+        static bool CanTap => GameState.Mode == GameState.GameMode.Start || GameState.Mode == GameState.GameMode.Playing;
+
+        /// <summary>Waits until the opening faces the player (or faces away), then taps and lets the wire land.</summary>
+        public static void TapWhen(Session s, bool open, int settleFrames = 40)
+        {
+            for (int i = 0; i < 1200; i++)
+            {
+                if (CanTap && Find("SubPlatform") != null)
+                {
+                    float angle = OpeningAngle();
+                    if (open ? angle < 30 : angle > 165)
+                    {
+                        s.Do("tap", "frames " + settleFrames);
+                        return;
+                    }
+                }
+                s.Do("frames 1");
+            }
+            Assert.Fail("the opening never came round");
+        }
+
+        public static void SkipTutorial() => PlayerPrefs.SetInt("TutorialPlayed", 1);
+
+        public static PlayerData PlayerData => (PlayerData)StateSerializer.LoadData("PlayerData");
+
+        public static ProgressData Progress => (ProgressData)StateSerializer.LoadData("ProgressData");
+    }
+}
