@@ -22,7 +22,7 @@ namespace Tests
             return Vector3.Angle(sub.position - center, Where("Player") - center);
         }
 
-        static bool CanTap => GameState.Mode == GameState.GameMode.Start || GameState.Mode == GameState.GameMode.Playing;
+        public static bool CanTap => GameState.Mode == GameState.GameMode.Start || GameState.Mode == GameState.GameMode.Playing;
 
         /// <summary>Waits until the opening faces the player (or faces away), then taps and lets the wire land.</summary>
         public static void TapWhen(Session s, bool open, int settleFrames = 40)
@@ -41,6 +41,13 @@ namespace Tests
                 s.Do("frames 1");
             }
             Assert.Fail("the opening never came round");
+        }
+
+        /// <summary>Runs frames until the condition holds.</summary>
+        public static void Until(Session s, System.Func<bool> condition, int maxFrames = 1200)
+        {
+            for (int i = 0; i < maxFrames && !condition(); i++) s.Do("frames 1");
+            Assert.True(condition());
         }
 
         public static void SkipTutorial() => PlayerPrefs.SetInt("TutorialPlayed", 1);

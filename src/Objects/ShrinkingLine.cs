@@ -26,6 +26,11 @@ namespace Assets.Scripts.Objects
             spriteRenderer.size = new Vector2(width, spriteRendererSize.y);
         }
 
+        private void Update()
+        {
+            spriteRenderer.size = new Vector2(Mathf.Max(0, spriteRenderer.size.x - widthDelta), spriteRenderer.size.y);
+        }
+
         private void OnBecameInvisible()
         {
             Destroy(gameObject);

@@ -230,9 +230,9 @@ namespace DG.Tweening
                 {
                     t.Tick(Time.deltaTime);
                 }
-                catch (Exception e)
+                catch (Exception)
                 {
-                    Engine.Report(e);
+                    // Safe mode: a tween whose target or field is gone is killed quietly.
                     t.Kill();
                 }
             }

@@ -1,0 +1,65 @@
+using System.Linq;
+using Assets.Scripts;
+using Assets.Scripts.Objects;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+    public class LevelTests
+    {
+        static Session Playing(int seed = 1)
+        {
+            var s = new Session(seed: seed, before: Play.SkipTutorial);
+            s.Do("frames 120", "click Play", "frames 60");
+            return s;
+        }
+
+        [Fact]
+        public void TheFinishLineSpawnsAtTheRequiredScoreAndAWireCrossingItBreaksIt()
+        {
+            var s = Playing();
+            while (int.Parse(Session.Value(s.Show(), "ScoreInGame")) < 10)
+            {
+                Assert.Null(Play.Find("Horizontal line"));
+                Play.TapWhen(s, open: true);
+            }
+            var line = Play.Find("Horizontal line");
+            Assert.Equal("LevelEndLine", line.tag);
+            Assert.True(line.transform.position.y > Play.Where("Player").y);
+
+            while (!s.Lines.Contains("sound: LineBreak"))
+            {
+                Play.TapWhen(s, open: true, settleFrames: 0);
+                Play.Until(s, () => s.Lines.Contains("sound: LineBreak") || Play.CanTap);
+            }
+            s.Do("frames 3");
+            Assert.Equal(0.2f, Time.timeScale);
+            Assert.Equal(1, PlayerPrefs.GetInt("ColorSetIndex"));
+            var half = Play.Find("Shrinking Left Line").GetComponent<SpriteRenderer>();
+            float width = half.size.x;
+            s.Do("frames 30");
+            Assert.True(half.size.x < width);
+            s.Do("frames 90");
+            Assert.Equal(1f, Time.timeScale);
+            Assert.Equal(0f, half.size.x);
+        }
+
+        [Fact]
+        public void TheWireThatBrokeTheFinishLineLevelsUpAndContinueResumes()
+        {
+            var s = Playing();
+            while (!s.Lines.Contains("sound: LineBreak")) Play.TapWhen(s, open: true);
+            var printed = s.Do("frames 60", "show");
+            Assert.Equal("LevelUp", Session.Value(printed, "mode"));
+            Assert.Contains("CanvasLevelUp", Session.Value(printed, "screens"));
+            Assert.Equal("1", Session.Value(printed, "PassedLevel"));
+            Assert.True(int.Parse(Session.Value(printed, "PassedLevelScore")) >= 10);
+            Assert.Contains("sound: LevelUp", s.Lines);
+            Assert.Equal(2, Play.PlayerData.currentLevel);
+
+            Assert.Equal("Playing", Session.Value(s.Do("click Continue", "frames 30", "show"), "mode"));
+            Assert.Equal("2", Session.Value(s.Relaunch().Do("frames 120", "show"), "LevelCurrent"));
+        }
+    }
+}
