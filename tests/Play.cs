@@ -52,6 +52,15 @@ namespace Tests
 
         public static void SkipTutorial() => PlayerPrefs.SetInt("TutorialPlayed", 1);
 
+        /// <summary>Saves the player's data as a run at that level left it, and skips the tutorial.</summary>
+        public static void SaveLevel(int level, int losses = 0, double hoursSinceLastPlay = 0, int playDays = 0)
+        {
+            var data = new PlayerData { currentLevel = level, consecutiveDays = playDays, lastPlayDateTime = System.DateTime.Now.AddHours(-hoursSinceLastPlay) };
+            for (int i = 0; i < losses; i++) data.Lost();
+            StateSerializer.SaveData(data, "PlayerData");
+            SkipTutorial();
+        }
+
         public static PlayerData PlayerData => (PlayerData)StateSerializer.LoadData("PlayerData");
 
         public static ProgressData Progress => (ProgressData)StateSerializer.LoadData("ProgressData");
