@@ -61,6 +61,14 @@ namespace Tests
             SkipTutorial();
         }
 
+        /// <summary>Saves the progress data as an earlier run left it.</summary>
+        public static void SaveProgress(System.Action<ProgressData> change)
+        {
+            var data = new ProgressData();
+            change(data);
+            StateSerializer.SaveData(data, "ProgressData");
+        }
+
         public static PlayerData PlayerData => (PlayerData)StateSerializer.LoadData("PlayerData");
 
         public static ProgressData Progress => (ProgressData)StateSerializer.LoadData("ProgressData");
