@@ -75,6 +75,7 @@ namespace Tests
             Play.TapWhen(s, open: false);
             var printed = s.Show();
             Assert.Contains("sound: Fail", s.Lines);
+            Assert.Contains("vibrate", s.Lines);
             Assert.Equal("1", Session.Value(printed, "lives"));
             Assert.Equal("Playing", Session.Value(printed, "mode"));
             Assert.Equal(player, Play.Where("Player"));

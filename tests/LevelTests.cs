@@ -35,6 +35,7 @@ namespace Tests
             }
             s.Do("frames 3");
             Assert.Equal(0.2f, Time.timeScale);
+            Assert.NotNull(Play.Find("LineEmitter(Clone)"));
             Assert.Equal(1, PlayerPrefs.GetInt("ColorSetIndex"));
             var half = Play.Find("Shrinking Left Line").GetComponent<SpriteRenderer>();
             float width = half.size.x;
@@ -43,6 +44,7 @@ namespace Tests
             s.Do("frames 90");
             Assert.Equal(1f, Time.timeScale);
             Assert.Equal(0f, half.size.x);
+            Assert.Null(Play.Find("LineEmitter(Clone)"));
         }
 
         [Fact]
