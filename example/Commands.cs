@@ -93,7 +93,7 @@ namespace Example
             }
             var button = go.GetComponent<Button>();
             var graphic = go.GetComponent<Graphic>();
-            if (!button.interactable || (graphic != null && !graphic.raycastTarget))
+            if (!button.interactable || (graphic != null && !graphic.raycastTarget) || !Shown(go))
             {
                 Engine.Print("click: " + name + " is not interactable");
                 return;

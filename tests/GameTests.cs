@@ -98,8 +98,22 @@ namespace Tests
             Assert.Equal("CanvasEndGame", Session.Value(printed, "screens"));
             Assert.Equal("1", Session.Value(printed, "ScoreEnd"));
             Assert.Equal("1", Session.Value(printed, "LevelEndCurrent"));
+            Assert.Null(Session.Value(printed, "LevelEndPercent"));
             Assert.NotNull(Play.Find("NewBest"));
             Assert.Equal(1, Play.PlayerData.LossCount);
+        }
+
+        [Fact]
+        public void AGameOverFromSixtyPercentOfTheLevelShowsTheShareCompleted()
+        {
+            var s = new Session(before: Play.SkipTutorial);
+            s.Do("frames 120", "click Play", "frames 60");
+            while (int.Parse(Session.Value(s.Show(), "ScoreInGame")) < 8) Play.TapWhen(s, open: true);
+            int score = int.Parse(Session.Value(s.Show(), "ScoreInGame"));
+            Assert.True(score < 10);
+            Play.TapWhen(s, open: false);
+            Play.TapWhen(s, open: false, settleFrames: 90);
+            Assert.Equal((int)(score * 8.2f) + "% COMPLETED", Session.Value(s.Show(), "LevelEndPercent"));
         }
 
         [Fact]

@@ -45,22 +45,31 @@ namespace Tests
             Assert.Equal(1f, Time.timeScale);
             Assert.Equal(0f, half.size.x);
             Assert.Null(Play.Find("LineEmitter(Clone)"));
+            Assert.Equal("Playing", Session.Value(s.Do("click Continue", "frames 30", "show"), "mode"));
         }
 
         [Fact]
-        public void TheWireThatBrokeTheFinishLineLevelsUpAndContinueResumes()
+        public void TheWireThatBrokeTheFinishLineLevelsUpAndAtBestLevelFiveRateUsShowsToo()
         {
-            var s = Playing();
+            var s = new Session(before: () =>
+            {
+                Play.SkipTutorial();
+                Play.SaveProgress(p => p.MaxLevel = 5);
+            });
+            s.Do("frames 120", "click Play", "frames 60");
             while (!s.Lines.Contains("sound: LineBreak")) Play.TapWhen(s, open: true);
             var printed = s.Do("frames 60", "show");
             Assert.Equal("LevelUp", Session.Value(printed, "mode"));
-            Assert.Contains("CanvasLevelUp", Session.Value(printed, "screens"));
+            Assert.Equal("CanvasLevelUp, RateUsPanel", Session.Value(printed, "screens"));
             Assert.Equal("1", Session.Value(printed, "PassedLevel"));
             Assert.True(int.Parse(Session.Value(printed, "PassedLevelScore")) >= 10);
             Assert.Contains("sound: LevelUp", s.Lines);
             Assert.Equal(2, Play.PlayerData.currentLevel);
 
-            Assert.Equal("Playing", Session.Value(s.Do("click Continue", "frames 30", "show"), "mode"));
+            printed = s.Do("key escape", "frames 30", "show");
+            Assert.Equal("Playing", Session.Value(printed, "mode"));
+            Assert.Equal("CanvasInGame, RateUsPanel", Session.Value(printed, "screens"));
+            Assert.Equal("CanvasInGame", Session.Value(s.Do("key escape", "frames 30", "show"), "screens"));
             Assert.Equal("2", Session.Value(s.Relaunch().Do("frames 120", "show"), "LevelCurrent"));
         }
     }

@@ -102,6 +102,15 @@ namespace Tests
             Assert.Contains("dialog: Exit: Do you want to quit? [yes/no]", s.Do("key escape"));
             Assert.Contains("quit", s.Do("dialog yes"));
             Assert.True(Engine.QuitRequested);
+
+            s = new Session(before: () =>
+            {
+                Play.SkipTutorial();
+                Play.SaveProgress(p => p.AccumulativeGameStarts = 2);
+            });
+            Assert.Equal("Play 3 games", Session.Value(s.Do("frames 120", "click Play", "frames 1500", "show"), "UnlockedSkinDescription"));
+            Assert.Null(Session.Value(s.Do("key escape", "frames 60", "show"), "UnlockedSkinDescription"));
+            Assert.Contains("click: PopupSkins is not interactable", s.Do("click PopupSkins"));
         }
     }
 }

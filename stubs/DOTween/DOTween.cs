@@ -247,19 +247,20 @@ namespace DG.Tweening
 
     public static class TweenSettingsExtensions
     {
-        public static T SetEase<T>(this T t, Ease ease) where T : Tween { t.ease = ease; t.curve = null; return t; }
-        public static T SetEase<T>(this T t, AnimationCurve curve) where T : Tween { t.curve = curve; if (curve == null) t.ease = Ease.Linear; return t; }
-        public static T SetDelay<T>(this T t, float delay) where T : Tween { t.delay = delay; return t; }
-        public static T SetAutoKill<T>(this T t, bool autoKillOnCompletion) where T : Tween { t.autoKill = autoKillOnCompletion; return t; }
-        public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween { t.onComplete = action; return t; }
-        public static T OnUpdate<T>(this T t, TweenCallback action) where T : Tween { t.onUpdate = action; return t; }
-        public static T OnStart<T>(this T t, TweenCallback action) where T : Tween { t.onStart = action; return t; }
-        public static T OnRewind<T>(this T t, TweenCallback action) where T : Tween { t.onRewind = action; return t; }
+        public static T SetEase<T>(this T t, Ease ease) where T : Tween { if (t == null) return t; t.ease = ease; t.curve = null; return t; }
+        public static T SetEase<T>(this T t, AnimationCurve curve) where T : Tween { if (t == null) return t; t.curve = curve; if (curve == null) t.ease = Ease.Linear; return t; }
+        public static T SetDelay<T>(this T t, float delay) where T : Tween { if (t == null) return t; t.delay = delay; return t; }
+        public static T SetAutoKill<T>(this T t, bool autoKillOnCompletion) where T : Tween { if (t == null) return t; t.autoKill = autoKillOnCompletion; return t; }
+        public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween { if (t == null) return t; t.onComplete = action; return t; }
+        public static T OnUpdate<T>(this T t, TweenCallback action) where T : Tween { if (t == null) return t; t.onUpdate = action; return t; }
+        public static T OnStart<T>(this T t, TweenCallback action) where T : Tween { if (t == null) return t; t.onStart = action; return t; }
+        public static T OnRewind<T>(this T t, TweenCallback action) where T : Tween { if (t == null) return t; t.onRewind = action; return t; }
 
-        internal static T SetTarget<T>(this T t, UnityEngine.Object target) where T : Tween { t.target = target; return t; }
+        internal static T SetTarget<T>(this T t, UnityEngine.Object target) where T : Tween { if (t == null) return t; t.target = target; return t; }
 
         public static Sequence Append(this Sequence s, Tween t)
         {
+            if (s == null || t == null) return s;
             t.parent = s;
             t.playing = false;
             DOTween.active.Remove(t);
@@ -270,6 +271,7 @@ namespace DG.Tweening
 
         public static Sequence AppendInterval(this Sequence s, float interval)
         {
+            if (s == null) return s;
             s.duration += interval;
             return s;
         }
