@@ -167,8 +167,6 @@ namespace UnityEngine
 
         public Component GetComponent(Type type) => componentList.FirstOrDefault(c => type.IsInstanceOfType(c) && !c.destroyed);
 
-        public T[] GetComponents<T>() => componentList.Where(c => !c.destroyed).OfType<T>().ToArray();
-
         public T GetComponentInChildren<T>(bool includeInactive = false) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
 
         public T[] GetComponentsInChildren<T>(bool includeInactive = false)
@@ -202,7 +200,6 @@ namespace UnityEngine
         public bool CompareTag(string t) => owner.CompareTag(t);
         public T GetComponent<T>() => owner.GetComponent<T>();
         public Component GetComponent(Type type) => owner.GetComponent(type);
-        public T[] GetComponents<T>() => owner.GetComponents<T>();
         public T GetComponentInChildren<T>(bool includeInactive = false) => owner.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => owner.GetComponentsInChildren<T>(includeInactive);
 
@@ -228,8 +225,6 @@ namespace UnityEngine
             }
         }
 
-        public bool isActiveAndEnabled => enabledValue && owner.activeInHierarchy;
-
         internal override bool IsEnabled => enabledValue;
     }
 
@@ -252,8 +247,6 @@ namespace UnityEngine
             foreach (var c in coroutines.ToList()) c.Stop();
             coroutines.Clear();
         }
-
-        public void StopCoroutine(Coroutine routine) => routine?.Stop();
     }
 
     /// <summary>Copies the serialized state of an object tree, as the engine's Instantiate does.</summary>

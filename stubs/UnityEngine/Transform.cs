@@ -79,8 +79,6 @@ namespace UnityEngine
             return current;
         }
 
-        public Transform GetChild(int index) => children[index];
-
         List<Transform> Siblings => parentTransform != null ? parentTransform.children : Engine.roots.Select(g => g.transformComponent).ToList();
 
         public int GetSiblingIndex() => Siblings.IndexOf(this);
@@ -112,7 +110,6 @@ namespace UnityEngine
     {
         public Vector2 anchorMin = new Vector2(0.5f, 0.5f);
         public Vector2 anchorMax = new Vector2(0.5f, 0.5f);
-        public Vector2 pivot = new Vector2(0.5f, 0.5f);
         public Vector2 sizeDelta = new Vector2(100, 100);
 
         /// <summary>The position against the anchors; here the local position's x and y.</summary>
@@ -122,8 +119,6 @@ namespace UnityEngine
             set => localPositionValue = new Vector3(value.x, value.y, localPositionValue.z);
         }
 
-        public Rect rect => new Rect(-sizeDelta.x * pivot.x, -sizeDelta.y * pivot.y, sizeDelta.x, sizeDelta.y);
-
         internal override void CopyTo(Transform other)
         {
             base.CopyTo(other);
@@ -131,7 +126,6 @@ namespace UnityEngine
             {
                 r.anchorMin = anchorMin;
                 r.anchorMax = anchorMax;
-                r.pivot = pivot;
                 r.sizeDelta = sizeDelta;
             }
         }

@@ -116,9 +116,8 @@ namespace UnityEngine.UI
     {
         float valueField;
 
-        public float minValue { get; set; }
-        public float maxValue { get; set; } = 1f;
-        public float value { get => valueField; set => valueField = Mathf.Clamp(value, minValue, maxValue); }
+        /// <summary>Kept between the slider's ends, 0 and 1.</summary>
+        public float value { get => valueField; set => valueField = Mathf.Clamp01(value); }
     }
 
     /// <summary>Places its active children in rows of cells, constraintCount to a row.</summary>
