@@ -46,7 +46,8 @@ namespace Example
                     Frames(1);
                     break;
                 case "click" when words.Length > 1:
-                    Click(words[1], words.Length > 2 ? int.Parse(words[2]) : 0);
+                    bool indexed = words.Length > 2 && int.TryParse(words[words.Length - 1], out _);
+                    Click(string.Join(" ", words.Skip(1).Take(words.Length - (indexed ? 2 : 1))), indexed ? int.Parse(words[words.Length - 1]) : 0);
                     break;
                 case "dialog" when words.Length > 1 && (words[1] == "yes" || words[1] == "no"):
                     var dialog = YesNoDialogController.Open;
@@ -71,8 +72,9 @@ namespace Example
                     Show();
                     break;
                 case "where" when words.Length > 1:
-                    var go = Active(words[1]).FirstOrDefault();
-                    Engine.Print(go == null ? "where: no active " + words[1] : words[1] + ": " + go.transform.position);
+                    string name = string.Join(" ", words.Skip(1));
+                    var go = Active(name).FirstOrDefault();
+                    Engine.Print(go == null ? "where: no active " + name : name + ": " + go.transform.position);
                     break;
                 default:
                     Engine.Print("unknown command: " + line);
