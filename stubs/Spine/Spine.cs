@@ -13,7 +13,6 @@ namespace Spine
         internal int loopsCompleted;
 
         public bool loop { get; set; }
-        public string AnimationName { get; internal set; }
     }
 
     public sealed class AnimationState
@@ -29,7 +28,7 @@ namespace Spine
 
         public TrackEntry SetAnimation(int trackIndex, string animationName, bool loop)
         {
-            var entry = new TrackEntry { AnimationName = animationName, loop = loop };
+            var entry = new TrackEntry { loop = loop };
             tracks[trackIndex] = entry;
             return entry;
         }

@@ -219,7 +219,7 @@ namespace UnityEngine
                 enabledValue = value;
                 if (owner != null && owner.activeInHierarchy && awoken)
                 {
-                    if (value) Engine.EnableComponent(this);
+                    if (value) Engine.Wake(this);
                     else Engine.DisableComponent(this);
                 }
             }
@@ -276,7 +276,6 @@ namespace UnityEngine
 
         static GameObject CloneTree(GameObject source, Dictionary<Object, Object> map, List<(Component, Component)> pairs)
         {
-            var types = source.componentList.Where(c => !(c is Transform) && !c.destroyed).Select(c => c.GetType()).ToArray();
             var copy = new GameObject(source.name, source.transform is RectTransform ? new[] { typeof(RectTransform) } : new Type[0]);
             copy.tag = source.tag;
             copy.layer = source.layer;
