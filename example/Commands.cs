@@ -60,7 +60,7 @@ namespace Example
                     Frames(1);
                     break;
                 case "mouse" when words.Length > 1:
-                    bool held = words[1] != "up";
+                    bool? held = words[1] == "move" ? (bool?)null : words[1] == "down";
                     var at = words.Length > 3 ? new Vector2(Number(words[2]), Number(words[3])) : (Vector2)Input.mousePosition;
                     Input.QueueMouse(at, held);
                     Frames(1);
@@ -101,7 +101,7 @@ namespace Example
                 return;
             }
             EventSystem.QueueClick(go, () => button.onClick.Invoke());
-            Frames(1);
+            Frames(2);
         }
 
         static bool Shown(GameObject go)

@@ -65,6 +65,18 @@ namespace Tests
         }
 
         [Fact]
+        public void ALinkOntoAPlatformOfTheSmallestScaleLands()
+        {
+            var s = new Session(seed: 3, before: Play.SkipTutorial);
+            s.Do("frames 120", "click Play", "frames 60");
+            while (Play.Find("SubPlatform").transform.parent.localScale.x > 1.51f) Play.TapWhen(s, open: true);
+            int mark = s.Lines.Count;
+            Play.TapWhen(s, open: true);
+            Assert.Equal("Playing", Session.Value(s.Show(), "mode"));
+            Assert.Contains("sound: Success", s.Lines.Skip(mark));
+        }
+
+        [Fact]
         public void AMissedLinkCostsHalfAHeartAndPlayGoesOn()
         {
             var s = new Session(before: Play.SkipTutorial);
@@ -106,7 +118,7 @@ namespace Tests
         [Fact]
         public void AGameOverFromSixtyPercentOfTheLevelShowsTheShareCompleted()
         {
-            var s = new Session(before: Play.SkipTutorial);
+            var s = new Session(seed: 2, before: Play.SkipTutorial);
             s.Do("frames 120", "click Play", "frames 60");
             while (int.Parse(Session.Value(s.Show(), "ScoreInGame")) < 8) Play.TapWhen(s, open: true);
             int score = int.Parse(Session.Value(s.Show(), "ScoreInGame"));

@@ -12,19 +12,18 @@ namespace Tests
         [Fact]
         public void GrassGrowsAsTheCameraClimbsAndWhatFallsBehindLeavesTheScene()
         {
-            var s = new Session(before: Play.SkipTutorial);
+            var s = new Session(seed: 2, before: () => Play.SaveLevel(5));
             s.Do("frames 120");
             Assert.NotEmpty(Named("New Spine GameObject"));
-            var start = Play.Where("Player");
             s.Do("click Play", "frames 60");
-            while (Play.Where("Main Camera").y < 20) Play.TapWhen(s, open: true);
+            for (int i = 0; i < 8; i++) Play.TapWhen(s, open: true);
             s.Do("frames 10");
 
             float bottom = Play.Where("Main Camera").y - 8;
             var grass = Named("New Spine GameObject").Select(g => g.transform.position.y).ToList();
             Assert.Contains(grass, y => y > 8);
             Assert.DoesNotContain(grass, y => y < bottom - 0.5f);
-            Assert.DoesNotContain(Named("Platform(Clone)"), p => p.transform.position == start);
+            Assert.DoesNotContain(Named("Platform(Clone)"), p => p.transform.position.y < bottom - 6);
             Assert.DoesNotContain(Named("Wire"), w => w.transform.position.y < bottom - 7);
         }
 
@@ -57,6 +56,8 @@ namespace Tests
             var s = new Session();
             s.Do("frames 10");
             Assert.Equal(new Vector3(2.9f, -6.1f, 0), Play.Find("Draggable").transform.Find("Shadow").position);
+            s.Do("mouse move 900 240", "mouse move 180 480");
+            Assert.Equal(new Vector3(3, -6, 0), Play.Where("Draggable"));
             s.Do("mouse down 900 240", "mouse move 1000 240", "mouse move 1100 300", "mouse up", "mouse move 0 0");
             Assert.True(Vector3.Distance(new Vector3(3 + 200 * 9 / 1080f, -6 + 60 * 16 / 1920f, 0), Play.Where("Draggable")) < 1e-4f);
         }

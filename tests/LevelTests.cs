@@ -45,7 +45,9 @@ namespace Tests
             Assert.Equal(1f, Time.timeScale);
             Assert.Equal(0f, half.size.x);
             Assert.Null(Play.Find("LineEmitter(Clone)"));
-            Assert.Equal("Playing", Session.Value(s.Do("click Continue", "frames 30", "show"), "mode"));
+            var printed = s.Do("click Continue", "show", "frames 60");
+            Assert.Equal("Playing", Session.Value(printed, "mode"));
+            Assert.DoesNotContain(printed, l => l == "sound: Success" || l == "sound: Fail");
         }
 
         [Fact]

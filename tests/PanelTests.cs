@@ -25,10 +25,11 @@ namespace Tests
             s.Do("frames 120", "click Settings", "frames 60");
             Assert.Equal("Audio Off", Icon("Audio"));
             Assert.Equal("Vibration Off", Icon("Vibration"));
-            Assert.Contains("sound: UIButtonClick", s.Do("click Audio"));
+            Assert.DoesNotContain("sound: UIButtonClick", s.Do("click Audio"));
             Assert.Equal("Audio On", Icon("Audio"));
+            Assert.Contains("sound: UIButtonClick", s.Do("click Audio"));
             int mark = s.Lines.Count;
-            s.Do("click Audio", "click SettingsPanel", "frames 60", "click Play", "frames 60");
+            s.Do("click SettingsPanel", "frames 60", "click Play", "frames 60");
             Play.TapWhen(s, open: false);
             Assert.Equal("1", Session.Value(s.Show(), "lives"));
             Assert.DoesNotContain(System.Linq.Enumerable.Skip(s.Lines, mark), l => l.StartsWith("sound:") || l == "vibrate");

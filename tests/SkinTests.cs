@@ -117,6 +117,22 @@ namespace Tests
         }
 
         [Fact]
+        public void AResetThatUnlocksNoSkinShowsNoPopupNorAfterALaterGame()
+        {
+            var s = new Session(before: () =>
+            {
+                Play.SaveLevel(40);
+                Play.SaveProgress(p => { p.ResetCount = 1; p.AccumulativeGameStarts = 2; });
+            });
+            var printed = s.Do("frames 120", "click Reset", "frames 60", "click ResetConfirm", "frames 60", "show");
+            Assert.Equal("CanvasTitle, CanvasMenu", Session.Value(printed, "screens"));
+            Assert.Equal("Play 3 games", Session.Value(s.Do("click Play", "frames 1500", "show"), "UnlockedSkinDescription"));
+            printed = s.Do("click PopupClose", "frames 60", "click EndPanel", "frames 60", "show");
+            Assert.Equal("Menu", Session.Value(printed, "mode"));
+            Assert.Equal("CanvasTitle, CanvasMenu", Session.Value(printed, "screens"));
+        }
+
+        [Fact]
         public void EachChallengeCountsItsOwnProgressAndVideosUnlockToo()
         {
             new Session(before: () => Play.SaveProgress(p =>

@@ -906,8 +906,8 @@ namespace Assets.Scripts.Managers
                 instance.unlockedSkin.Initialize(true);
                 instance.unlockedSkinDescription.text = lastUnlockedSkinDescription;
                 instance.ToggleEndPopup(true);
-                SceneManager.sceneLoaded -= OnSceneReloadWithPopup;
             }
+            SceneManager.sceneLoaded -= OnSceneReloadWithPopup;
         }
 
         void ChangeUIElementsForIphoneX()

@@ -72,8 +72,10 @@ namespace UnityEngine
         /// <summary>Runs an action at the start of the next frame, with the input of that frame.</summary>
         public static void QueueAction(Action action) => queued.Add(action);
 
-        public static void QueueMouse(Vector2 position, bool held) => queued.Add(() =>
+        /// <summary>The mouse is at this pixel in the next frame, its button held or not; null keeps the button as it is.</summary>
+        public static void QueueMouse(Vector2 position, bool? heldOrKept) => queued.Add(() =>
         {
+            bool held = heldOrKept ?? mouseHeld;
             mousePosition = position;
             if (held && !mouseHeld) mousePressedNow = true;
             if (!held && mouseHeld) mouseReleasedNow = true;

@@ -46,7 +46,7 @@ namespace UnityEngine.EventSystems
 
         public bool IsPointerOverGameObject(int pointerId) => pointerTarget != null;
 
-        /// <summary>A finger presses and releases this object in the next frame: the click the engine's input module gives.</summary>
+        /// <summary>A finger presses this object in the next frame, which selects it, and releases it in the frame after, which clicks it: the engine's input module.</summary>
         public static void QueueClick(GameObject target, Action onClick)
         {
             Input.QueueTouch(Vector2.zero);
@@ -54,7 +54,7 @@ namespace UnityEngine.EventSystems
             {
                 pointerTarget = target;
                 if (current != null) current.currentSelectedGameObject = target;
-                onClick();
+                Input.QueueAction(onClick);
             });
         }
 
