@@ -67,8 +67,7 @@ namespace Tests
         [Fact]
         public void ALinkOntoAPlatformOfTheSmallestScaleLands()
         {
-            var s = new Session(seed: 3, before: Play.SkipTutorial);
-            s.Do("frames 120", "click Play", "frames 60");
+            var s = Play.Playing(3);
             while (Play.Find("SubPlatform").transform.parent.localScale.x > 1.51f) Play.TapWhen(s, open: true);
             int mark = s.Lines.Count;
             Play.TapWhen(s, open: true);
@@ -79,8 +78,7 @@ namespace Tests
         [Fact]
         public void AMissedLinkCostsHalfAHeartAndPlayGoesOn()
         {
-            var s = new Session(before: Play.SkipTutorial);
-            s.Do("frames 120", "click Play", "frames 60");
+            var s = Play.Playing();
             Assert.Equal("2", Session.Value(s.Show(), "lives"));
             var player = Play.Where("Player");
 
@@ -100,8 +98,7 @@ namespace Tests
         [Fact]
         public void LosingTheLastHalfHeartEndsTheGameAndSavesTheLoss()
         {
-            var s = new Session(before: Play.SkipTutorial);
-            s.Do("frames 120", "click Play", "frames 60");
+            var s = Play.Playing();
             Play.TapWhen(s, open: true);
             Play.TapWhen(s, open: false);
             Play.TapWhen(s, open: false, settleFrames: 90);
@@ -118,8 +115,7 @@ namespace Tests
         [Fact]
         public void AGameOverFromSixtyPercentOfTheLevelShowsTheShareCompleted()
         {
-            var s = new Session(seed: 2, before: Play.SkipTutorial);
-            s.Do("frames 120", "click Play", "frames 60");
+            var s = Play.Playing(2);
             while (int.Parse(Session.Value(s.Show(), "ScoreInGame")) < 8) Play.TapWhen(s, open: true);
             int score = int.Parse(Session.Value(s.Show(), "ScoreInGame"));
             Assert.True(score < 10);
@@ -131,8 +127,7 @@ namespace Tests
         [Fact]
         public void WaitingWhileTheCameraClimbsPastThePlayerEndsTheGame()
         {
-            var s = new Session(before: Play.SkipTutorial);
-            s.Do("frames 120", "click Play", "frames 60");
+            var s = Play.Playing();
             Assert.Equal("Start", Session.Value(s.Show(), "mode"));
             s.Do("frames 1500");
             var printed = s.Show();
@@ -144,8 +139,7 @@ namespace Tests
         [Fact]
         public void ClickingTheEndPanelAfterASecondShowsTheMenuWithTheNewBestAlsoOnTheNextRun()
         {
-            var s = new Session(before: Play.SkipTutorial);
-            s.Do("frames 120", "click Play", "frames 60");
+            var s = Play.Playing();
             Play.TapWhen(s, open: true);
             Play.TapWhen(s, open: false);
             Play.TapWhen(s, open: false, settleFrames: 1);

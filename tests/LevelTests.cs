@@ -8,17 +8,10 @@ namespace Tests
 {
     public class LevelTests
     {
-        static Session Playing(int seed = 1)
-        {
-            var s = new Session(seed: seed, before: Play.SkipTutorial);
-            s.Do("frames 120", "click Play", "frames 60");
-            return s;
-        }
-
         [Fact]
         public void TheFinishLineSpawnsAtTheRequiredScoreAndAWireCrossingItBreaksIt()
         {
-            var s = Playing();
+            var s = Play.Playing();
             while (int.Parse(Session.Value(s.Show(), "ScoreInGame")) < 10)
             {
                 Assert.Null(Play.Find("Horizontal line"));

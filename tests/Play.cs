@@ -52,6 +52,14 @@ namespace Tests
 
         public static void SkipTutorial() => PlayerPrefs.SetInt("TutorialPlayed", 1);
 
+        /// <summary>A launch past the tutorial, with Play clicked and the first wire linked.</summary>
+        public static Session Playing(int seed = 1)
+        {
+            var s = new Session(seed: seed, before: SkipTutorial);
+            s.Do("frames 120", "click Play", "frames 60");
+            return s;
+        }
+
         /// <summary>Saves the player's data as a run at that level left it, and skips the tutorial.</summary>
         public static void SaveLevel(int level, int losses = 0, double hoursSinceLastPlay = 0, int playDays = 0)
         {
