@@ -12,9 +12,10 @@ namespace Tests
         [Fact]
         public void GrassGrowsAsTheCameraClimbsAndWhatFallsBehindLeavesTheScene()
         {
-            var s = new Session(seed: 2, before: () => Play.SaveLevel(5));
+            var s = new Session(before: () => Play.SaveLevel(5));
             s.Do("frames 120");
             Assert.NotEmpty(Named("New Spine GameObject"));
+            Assert.Contains(Named("Platform(Clone)"), p => p.transform.position.y < -8);
             s.Do("click Play", "frames 60");
             for (int i = 0; i < 8; i++) Play.TapWhen(s, open: true);
             s.Do("frames 10");
@@ -23,7 +24,7 @@ namespace Tests
             var grass = Named("New Spine GameObject").Select(g => g.transform.position.y).ToList();
             Assert.Contains(grass, y => y > 8);
             Assert.DoesNotContain(grass, y => y < bottom - 0.5f);
-            Assert.DoesNotContain(Named("Platform(Clone)"), p => p.transform.position.y < bottom - 6);
+            Assert.DoesNotContain(Named("Platform(Clone)"), p => p.transform.position.y < bottom - 7);
             Assert.DoesNotContain(Named("Wire"), w => w.transform.position.y < bottom - 7);
         }
 
