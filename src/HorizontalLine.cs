@@ -66,7 +66,7 @@ namespace Assets.Scripts
             DOTween.To(() => bloomSettings.intensity.value, x => bloomSettings.intensity.value = x, 0.4f, 0.2f).OnComplete(() => 
                 DOTween.To(() => bloomSettings.intensity.value, x => bloomSettings.intensity.value = x, 0, 0.2f));
             DOTween.To(() => chromaticAberration.intensity.value, x => chromaticAberration.intensity.value = x, 2, 0.2f).OnComplete(() => 
-                DOTween.To(() => chromaticAberration.intensity.value, x => chromaticAberration.intensity.value = x, 0, 0.2f)).OnComplete(() => postprocessLayer.enabled = false);
+                DOTween.To(() => chromaticAberration.intensity.value, x => chromaticAberration.intensity.value = x, 0, 0.2f).OnComplete(() => postprocessLayer.enabled = false));
 
 
             platformManager.Shake(0.3f, 1f);

@@ -82,7 +82,7 @@ namespace Assets.Scripts
             if (GameState.Mode == GameState.GameMode.End || GameState.Mode == GameState.GameMode.LevelUp)
             { return; }
 
-            float damping = Time.deltaTime / Time.unscaledDeltaTime;
+            float damping = Time.deltaTime * Application.targetFrameRate;
             float currentAngularSpeed = (int)rotationType * DifficultyManager.instance.angularSpeed * damping;
             CurrentAngle += currentAngularSpeed;
             foreach (Transform childCircle in subCircleTransforms)

@@ -258,7 +258,7 @@ namespace Assets.Scripts
 
             for (int i = 0; i < smoothenedLine.Length; i++)
             {
-                smoothenedShadow[i] = smoothenedLine[i] - new Vector3(-0.1f, -0.1f, 0);
+                smoothenedShadow[i] = smoothenedLine[i] + new Vector3(-0.1f, -0.1f, 0);
             }
 
             renderer.positionCount = smoothenedLine.Length;

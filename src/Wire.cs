@@ -205,7 +205,7 @@ namespace Assets.Scripts
             edgeCollider.enabled = false;
             var cachedLrPosCount = lr.positionCount;
             var cachedLrLastPos = lr.GetPosition(lr.positionCount - 1);
-            for (int i = 0; Vector3.Distance(lrSmoothedPoints[0], lrSmoothedPoints[i]) <=
+            for (int i = 0; i < lrSmoothedPoints.Length && Vector3.Distance(lrSmoothedPoints[0], lrSmoothedPoints[i]) <=
                             Vector3.Distance(lrSmoothedPoints[0], cachedLrLastPos); i++)
             {
                 var point = (Vector2) (lrSmoothedPoints[i] - transform.position);

@@ -20,7 +20,9 @@ namespace Tests
             Play.TapWhen(s, open: false, settleFrames: 60);
             Assert.DoesNotContain(s.Lines, l => l.StartsWith("ad: interstitial"));
 
-            s.Do("frames 60", "click EndPanel", "frames 60", "click Play", "frames 60", "frames 1500");
+            s.Do("frames 60");
+            Assert.Contains("ad: banner destroyed", s.Do("click EndPanel"));
+            s.Do("frames 60", "click Play", "frames 60", "frames 1500");
             Assert.Contains("ad: interstitial shown (admob-interstitial)", s.Lines);
         }
 

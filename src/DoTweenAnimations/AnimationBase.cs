@@ -29,6 +29,7 @@ namespace Assets.Scripts.DoTweenAnimations
                 tweener.OnRewind(() =>
                 {
                     tweener.Kill();
+                    tweeners.Remove(tweener);
                 });
             }
         }

@@ -302,7 +302,7 @@ namespace Assets.Scripts.Managers
                     admobInterstitial.Show();
                     ReloadAdMobInterstitial();
                 }
-                else if (Advertisement.IsReady())
+                else if (Advertisement.IsReady(unityAdsSettings.InterstitialPlacementId))
                 {
                     timer = 100;
                     Advertisement.Show(unityAdsSettings.InterstitialPlacementId);
@@ -347,7 +347,7 @@ namespace Assets.Scripts.Managers
                 }
             };
 
-            if (Advertisement.IsReady())
+            if (Advertisement.IsReady(unityAdsSettings.IncentivizedPlacementId))
             {
                 Advertisement.Show(unityAdsSettings.IncentivizedPlacementId, options);
             }
@@ -388,6 +388,11 @@ namespace Assets.Scripts.Managers
             {
                 Tapdaq.AdManager.LoadNativeAdvertForTag(placementTag, smallPromoAdType);
             }
+        }
+
+        private void OnDestroy()
+        {
+            HideBannerAd(true);
         }
 
         private void OnApplicationPause(bool pauseStatus)

@@ -100,7 +100,7 @@ namespace Assets.Scripts.Managers
             
             if (GameState.Mode == GameState.GameMode.Start || GameState.Mode == GameState.GameMode.Playing || GameState.Mode == GameState.GameMode.Drawing)
             {
-                transform.position = new Vector3(0, transform.position.y + DifficultyManager.instance.verticalSpeed * (Time.deltaTime / Time.unscaledDeltaTime), 0);
+                transform.position = new Vector3(0, transform.position.y + DifficultyManager.instance.verticalSpeed * (Time.deltaTime * Application.targetFrameRate), 0);
 
                 var planes = GeometryUtility.CalculateFrustumPlanes(Camera.main);
 

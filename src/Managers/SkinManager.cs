@@ -158,8 +158,9 @@ namespace Assets.Scripts.Managers
             int lockedSkinButtonIndex = lockedSkins[skinAsset].transform.GetSiblingIndex();
             ProgressManager.ProgressData.skinVideosWatched[skinAsset.id]++;
             ProgressManager.Save();
-            if (CheckForChallengeComplete(false))
+            if (skinAsset.IsChallengeCompleted())
             {
+                UnlockSkin(skinAsset);
                 uiManager.TurnOffChallengePanel();
                 StartCoroutine(ChangeSkinNextFrame(lockedSkinButtonIndex));
             }

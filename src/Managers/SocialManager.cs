@@ -19,7 +19,14 @@ namespace Assets.Scripts.Managers
             }
             else
             {
-                Social.localUser.Authenticate(OnAuthenticateComplete);
+                Social.localUser.Authenticate(success =>
+                {
+                    OnAuthenticateComplete(success);
+                    if (success)
+                    {
+                        ShowLeaderboardUI();
+                    }
+                });
             }
         }
         

@@ -16,6 +16,7 @@ namespace Assets.Scripts.Managers
 
         public static void DoSlowMotion()
         {
+            instance.StopAllCoroutines();
             instance.StartCoroutine(instance.SlowMotionCoroutine());
         }
 

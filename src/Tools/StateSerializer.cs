@@ -30,7 +30,7 @@ namespace Assets.Scripts.Tools
             if (File.Exists(filePath))
             {
                 BinaryFormatter binaryFormatter = new BinaryFormatter();
-                FileStream file = File.Open(filePath, FileMode.Open);
+                using FileStream file = File.Open(filePath, FileMode.Open);
                 var data = binaryFormatter.Deserialize(file);
                 file.Close();
 

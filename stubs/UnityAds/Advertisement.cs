@@ -21,7 +21,7 @@ namespace UnityEngine.Advertisements
             Engine.Print("ad: Unity Ads initialized (" + gameId + ")");
         }
 
-        public static bool IsReady() => isInitialized;
+        public static bool IsReady(string placementId) => isInitialized;
 
         public static void Show(string placementId) => Show(placementId, null);
 
