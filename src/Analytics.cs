@@ -6,10 +6,6 @@ public class Analytics : MonoBehaviour
 {
     public static Analytics instance;
 
-    public Analytics()
-    {
-    }
-
     void Start()
     {
         // Assigned in Start, so instance stays null until this object's first frame. Every method

@@ -27,10 +27,6 @@ namespace Assets.Scripts
         private PostProcessLayer postprocessLayer;
         private PostProcessVolume postProcessVolume;
 
-        public HorizontalLine()
-        {
-        }
-
         private void Awake()
         {
             // The layer and sorting layer "Horizontal Line" must exist, otherwise NameToLayer

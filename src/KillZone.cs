@@ -4,10 +4,6 @@ namespace Assets.Scripts
 {
     public class KillZone : MonoBehaviour
     {
-        public KillZone()
-        {
-        }
-
         /// <summary>
         /// Destroys any object whose collider enters this trigger, with no tag or layer filter.
         /// </summary>

@@ -6,10 +6,6 @@ namespace Assets.Scripts.Miscellaneous
     {
         private ParticleSystem ps;
 
-        public DestroyParticleSystemOnEnd()
-        {
-        }
-
         public void Start()
         {
             ps = GetComponent<ParticleSystem>();

@@ -9,10 +9,6 @@ namespace Assets.Scripts.Miscellaneous
         private Vector3 moveDirection;
         private float distanceOverFrame = 0.1f;
 
-        public ObjectRotationOverTime()
-        {
-        }
-
         public void StartRotating(float angle, Vector3 direction)
         {
             moveDirection = direction;

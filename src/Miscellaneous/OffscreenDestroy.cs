@@ -4,10 +4,6 @@ namespace Assets.Scripts.Miscellaneous
 {
     public class OffscreenDestroy : MonoBehaviour
     {
-        public OffscreenDestroy()
-        {
-        }
-
         void Start()
         {
             Plane[] planes = GeometryUtility.CalculateFrustumPlanes(Camera.main);

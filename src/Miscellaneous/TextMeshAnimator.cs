@@ -10,10 +10,6 @@ namespace Assets.Scripts.Miscellaneous
         private TextMesh textMesh;
         private Vector3 cachedPosition;
 
-        public TextMeshAnimator()
-        {
-        }
-
         private void Awake()
         {
             // Needs a ParticleSystem and a TextMesh on this object. The particle duration doubles
