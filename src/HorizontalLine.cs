@@ -104,7 +104,7 @@ namespace Assets.Scripts
             Color lineColor = spriteRenderer.material.color;
             // Each half stops 1.5 short of the hit point. With LeftBorder -3 and point.x 1, the
             // left length is 2*(4-1.5)=5. A hit within 1.5 of a border gives a negative length.
-            float spawnAreaLength = 1.5f;; // point.x +- this dist
+            float spawnAreaLength = 1.5f; // point.x +- this dist
             leftLine.transform.position = new Vector3(ScreenManager.LeftBorder, point.y, 0f);
             var shrinkingLeft = leftLine.AddComponent<ShrinkingLine>();
             shrinkingLeft.SetupLine(lineColor, 2 * (point.x - ScreenManager.LeftBorder - spawnAreaLength), spriteRenderer.sprite);

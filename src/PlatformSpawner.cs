@@ -190,9 +190,7 @@ namespace Assets.Scripts
 
             float angle = UnityEngine.Random.Range(rightNeed, leftNeed);
 
-            Vector3 randomDirection = Quaternion.AngleAxis(angle, Vector3.forward) * Vector3.right;
-
-            return randomDirection;
+            return Quaternion.AngleAxis(angle, Vector3.forward) * Vector3.right;
         }
 
         /// <summary>
@@ -272,7 +270,7 @@ namespace Assets.Scripts
             float alpha = 0.5f;//to offset non-transition
             for (int i = 0; i < smoothenedLine.Length; i++)
             {
-                float x = (float)i / (float)(smoothenedLine.Length - 1);
+                float x = (float)i / (smoothenedLine.Length - 1);
                 float k = ((lastSize + newSize - alpha - alpha) * 2);
                 float b = ((lastSize - alpha) * 3 + newSize - alpha);
                 float w = lastSize;

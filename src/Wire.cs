@@ -129,7 +129,7 @@ namespace Assets.Scripts
             shadowGO.transform.position -= new Vector3(LineSegmentSize, LineSegmentSize, 0);
             SpriteRenderer shadowRenderer = shadowGO.AddComponent<SpriteRenderer>();
             shadowRenderer.sprite = spriteRenderer.sprite;
-            shadowGO.transform.localScale = Vector3.one * 1;
+            shadowGO.transform.localScale = Vector3.one;
             shadowRenderer.material = materialManager.shadowMat;
             shadowRenderer.sortingLayerName = "Shadow";
 

@@ -151,7 +151,7 @@ namespace Assets.Scripts.Managers
         {
             get
             {
-                return (int)((float)Screen.height * 160 / Screen.dpi);
+                return (int)(Screen.height * 160 / Screen.dpi);
             }
         }
 

@@ -26,7 +26,7 @@ namespace Assets.Scripts.Spawners {
             
             ringRenderer.sortingLayerName = "Splatter";
 
-            DOTween.To(() => ringGO.transform.localScale, x => ringGO.transform.localScale = x, (float)ComboManager.instance.ComboMultiplier * Vector3.one/5f, 0.5f)
+            DOTween.To(() => ringGO.transform.localScale, x => ringGO.transform.localScale = x, ComboManager.instance.ComboMultiplier * Vector3.one/5f, 0.5f)
                 .SetEase(curve);
             DOTween.To(() => ringRenderer.color, x => ringRenderer.color = x, colorTo, 1f)
                 .OnComplete(() => 

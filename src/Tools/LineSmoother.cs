@@ -46,7 +46,7 @@ namespace Assets.Scripts.Tools
 
                     for (int j = 1; j < segmentsBetween; j++)
                     {
-                        float pos = (float)j / (float)segmentsBetween + i;
+                        float pos = (float)j / segmentsBetween + i;
                         Vector3 smoothenedValue = new Vector3(curveX.Evaluate(pos), curveY.Evaluate(pos), curveZ.Evaluate(pos));
 
                         outputPoints.Add(smoothenedValue);
