@@ -258,9 +258,9 @@ namespace Assets.Scripts
         public bool IsPointInIntersection(Vector3 point)
         {
             float radius = circleCollider.bounds.extents.x;
-            float maxDistanceLeniteny = 0.001f;
+            float maxDistanceLeniency = 0.001f;
 
-            bool isInMain = Vector3.Distance(point, transform.position) <= radius + maxDistanceLeniteny;
+            bool isInMain = Vector3.Distance(point, transform.position) <= radius + maxDistanceLeniency;
 
             if (subCircle == null)
             { return isInMain; }
@@ -270,7 +270,7 @@ namespace Assets.Scripts
             {
                 if (isInSub)
                 { break; }
-                isInSub = Vector3.Distance(point, subCircleTransform.position) <= radius * subCircleTransform.localScale.x + maxDistanceLeniteny;
+                isInSub = Vector3.Distance(point, subCircleTransform.position) <= radius * subCircleTransform.localScale.x + maxDistanceLeniency;
             }
 
             return isInMain && isInSub;

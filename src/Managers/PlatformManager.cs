@@ -367,15 +367,15 @@ namespace Assets.Scripts.Managers
         
         private void SpawnComboText(int comboMultiplier)
         {
-            var lerp = Mathf.Sign(currentPlatform.transform.position.x);
+            var direction = Mathf.Sign(currentPlatform.transform.position.x);
             comboSpawner.transform.position = currentPlatform.transform.position;
             comboSpawner.SpawnRing();
             dropEmitter.transform.position = connectionPoint;
             EmitParticles(4, 7);
             
             var comboText = Instantiate(comboTextPrefab);
-            comboText.transform.position = currentPlatform.transform.position - new Vector3(currentPlatform.Width / 2, 0, 0) * lerp;
-            comboText.GetComponent<TextMeshAnimator>().SetupDirection(lerp);
+            comboText.transform.position = currentPlatform.transform.position - new Vector3(currentPlatform.Width / 2, 0, 0) * direction;
+            comboText.GetComponent<TextMeshAnimator>().SetupDirection(direction);
             
             var renderers = comboText.GetComponentsInChildren<ParticleSystemRenderer>();
             foreach (var partRenderer in renderers)

@@ -81,17 +81,17 @@ namespace Assets.Scripts.Managers
                     shadowAnimation.transform.localScale = Vector3.one * 0.8f;
                     spineAnimations[i * 2 + 1] = shadowAnimation;
 
-                    var deathAnimation = SkeletonGraphic.NewSkeletonGraphicGameObject(skinAssets[i].spineSkeletonAsset,
+                    var skinAnimation = SkeletonGraphic.NewSkeletonGraphicGameObject(skinAssets[i].spineSkeletonAsset,
                         buttonParent.transform);
-                    deathAnimation.material = skinAssets[i].spineSkeletonAsset.atlasAssets[0].materials[0];
-                    deathAnimation.name = "UnlockedSkin";
-                    deathAnimation.transform.localPosition = Vector3.zero;
-                    deathAnimation.AnimationState.SetAnimation(0, AnimationIndex + " idle", false);
-                    deathAnimation.transform.localScale = Vector3.one * 0.8f;
-                    spineAnimations[i * 2] = deathAnimation;
+                    skinAnimation.material = skinAssets[i].spineSkeletonAsset.atlasAssets[0].materials[0];
+                    skinAnimation.name = "UnlockedSkin";
+                    skinAnimation.transform.localPosition = Vector3.zero;
+                    skinAnimation.AnimationState.SetAnimation(0, AnimationIndex + " idle", false);
+                    skinAnimation.transform.localScale = Vector3.one * 0.8f;
+                    spineAnimations[i * 2] = skinAnimation;
 
                     shadowAnimation.GetComponent<RectTransform>().sizeDelta = gridLayout.cellSize;
-                    deathAnimation.GetComponent<RectTransform>().sizeDelta = gridLayout.cellSize;
+                    skinAnimation.GetComponent<RectTransform>().sizeDelta = gridLayout.cellSize;
 
                     if (ProgressManager.ProgressData.skinNotifications[skinAssets[i].id])
                     {
@@ -99,7 +99,7 @@ namespace Assets.Scripts.Managers
                         notification.gameObject.SetActive(true);
                         notification.SetAsLastSibling();
                     }
-                    var button = deathAnimation.gameObject.AddComponent<Button>();
+                    var button = skinAnimation.gameObject.AddComponent<Button>();
                     int capturedIndex = i;
                     button.onClick.AddListener(() => ChangeSkin(capturedIndex));
                 }
@@ -187,19 +187,19 @@ namespace Assets.Scripts.Managers
             shadowAnimation.transform.localScale = Vector3.one * 0.8f;
             spineAnimations[lockedSkinButtonIndex * 2 + 1] = shadowAnimation;
 
-            var deathAnimation = SkeletonGraphic.NewSkeletonGraphicGameObject(skinAsset.spineSkeletonAsset,
+            var skinAnimation = SkeletonGraphic.NewSkeletonGraphicGameObject(skinAsset.spineSkeletonAsset,
                 buttonParent.transform);
-            deathAnimation.material = skinAsset.spineSkeletonAsset.atlasAssets[0].materials[0];
-            deathAnimation.name = "UnlockedSkin";
-            deathAnimation.transform.localPosition = Vector3.zero;
-            deathAnimation.AnimationState.SetAnimation(0, AnimationIndex + " idle", false);
-            deathAnimation.transform.localScale = Vector3.one * 0.8f;
-            spineAnimations[lockedSkinButtonIndex * 2] = deathAnimation;
+            skinAnimation.material = skinAsset.spineSkeletonAsset.atlasAssets[0].materials[0];
+            skinAnimation.name = "UnlockedSkin";
+            skinAnimation.transform.localPosition = Vector3.zero;
+            skinAnimation.AnimationState.SetAnimation(0, AnimationIndex + " idle", false);
+            skinAnimation.transform.localScale = Vector3.one * 0.8f;
+            spineAnimations[lockedSkinButtonIndex * 2] = skinAnimation;
 
             shadowAnimation.GetComponent<RectTransform>().sizeDelta = gridLayout.cellSize;
-            deathAnimation.GetComponent<RectTransform>().sizeDelta = gridLayout.cellSize;
+            skinAnimation.GetComponent<RectTransform>().sizeDelta = gridLayout.cellSize;
 
-            var button = deathAnimation.gameObject.AddComponent<Button>();
+            var button = skinAnimation.gameObject.AddComponent<Button>();
             int capturedIndex = lockedSkinButtonIndex;
             button.onClick.AddListener(() => ChangeSkin(capturedIndex));
 

@@ -22,7 +22,7 @@ namespace Assets.Scripts.Objects
 
         private void SpawnPart(int index, Material material)
         {
-            bool even = index % 2 == 1;
+            bool odd = index % 2 == 1;
 
             GameObject newLinePart = new GameObject("Line Part");
             var sprite = newLinePart.AddComponent<SpriteRenderer>();
@@ -41,11 +41,11 @@ namespace Assets.Scripts.Objects
             Vector3 linePartLocalPosition = new Vector3(xPos - index * xPos, 0f, 0f);
             newLinePart.transform.localPosition =
                 transform.position + linePartLocalPosition;
-            newLinePart.transform.localScale = new Vector3(even ? 0.5f : 1f, 1f, 1f);
+            newLinePart.transform.localScale = new Vector3(odd ? 0.5f : 1f, 1f, 1f);
             
             var rotator = newLinePart.AddComponent<ObjectRotationOverTime>();
             float angle = Random.Range(60f - index * 30f, 30f - index * 30f);
-            float rotationSpeed = Random.Range((even ? 0f : 2f) + 3f, (even ? 0f : 2f) + 5f);
+            float rotationSpeed = Random.Range((odd ? 0f : 2f) + 3f, (odd ? 0f : 2f) + 5f);
             rotationSpeed *= Mathf.Sign(angle);
             rotator.StartRotating(rotationSpeed, Quaternion.Euler(0f, 0f, angle) * Vector3.up);
             
