@@ -103,13 +103,13 @@ namespace Assets.Scripts.Managers
 
         private int CalculateRequiredScoreForNextLevel()
         {
-            if (playerData.currentLevel <= 12)
+            if (playerData.currentLevel <= LevelBracket)
                 return (playerData.currentLevel - 1) * ScoreDeltaForLevelUpUntilBracket + BaseScoreForLevelUp;
 
             if (playerData.currentLevel <= 20)
             {
                 var baseScore = BaseScoreForLevelUp + 11 * ScoreDeltaForLevelUpUntilBracket;
-                var delta = (playerData.currentLevel - 12) * 2;
+                var delta = (playerData.currentLevel - LevelBracket) * 2;
                 return baseScore + delta;
             }
             else
@@ -165,7 +165,7 @@ namespace Assets.Scripts.Managers
 
         private void SpawnHorizontalLine()
         {
-            if (playerData.currentLevel <= 12)
+            if (playerData.currentLevel <= LevelBracket)
             {
                 if (spawnedLinesCount == 0 && CurrentScore >= RequiredScoreForNextLevel)
                 {
@@ -194,14 +194,14 @@ namespace Assets.Scripts.Managers
 
         private void CalculateMaxBoosterCount()
         {
-            if (playerData.currentLevel <= 12)
+            if (playerData.currentLevel <= LevelBracket)
                 maxBoosterCount = 1;
             else if (playerData.currentLevel <= 25)
                 maxBoosterCount = 2;
             else
                 maxBoosterCount = 3;
 
-            if (playerData.currentLevel > 12)
+            if (playerData.currentLevel > LevelBracket)
             {
                 if (playerData.LossCount >= 7)
                 {
@@ -221,7 +221,7 @@ namespace Assets.Scripts.Managers
                 return;
             }
 
-            if (playerData.currentLevel <= 12)
+            if (playerData.currentLevel <= LevelBracket)
             {
                 if (CurrentScore >= RequiredScoreForNextLevel / 2.0f)
                 {
